@@ -1087,4 +1087,5 @@ public class PlayerController : MonoBehaviour
 
     public enum CameraMode { None, FirstPerson, ThirdPerson }
     public enum Condition { Stand, Lie, Sit }
+    public enum CurrentBlock { None, Set, Remove }
 }

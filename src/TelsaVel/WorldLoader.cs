@@ -3,12 +3,29 @@ using TelsaVel;
 using System.IO.Compression;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
-using UnityEngine.Profiling;
-using Firebase.Messaging;
 
 namespace TelsaVel
 {
+    /// <summary>
+    /// Scene 0's script: starts the store, then loads the game scene.
+    /// </summary>
+    public class WorldLoader : MonoBehaviour
+    {
+        private void Awake()
+        {
+            IAPController.Instance.Init();
+        }
+
+        /// <summary>
+        /// In Start, so the store object has run its own Start (DontDestroyOnLoad) before the
+        /// scene switch at the end of this frame.
+        /// </summary>
+        private void Start()
+        {
+            UnityEngine.SceneManagement.SceneManager.LoadScene(1);
+        }
+    }
+
     /// <summary>
     /// Pairs a spawned object with its Index.
     /// </summary>
