@@ -82,7 +82,7 @@ namespace UnityEngine
                 Send(mb, "FixedUpdate");
             Resume(c => c.waitFor is WaitForFixedUpdate);
             MonoBehaviour[] live = Live();
-            foreach (MonoBehaviour mb in live.Where(m => !m.m_Started))
+            foreach (MonoBehaviour mb in live.Where(m => !m.m_Started && m.enabled))
             {
                 mb.m_Started = true;
                 Send(mb, "Start");
