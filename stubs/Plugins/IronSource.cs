@@ -3,8 +3,6 @@ using System;
 
 public class IronSourceError
 {
-    public int code;
-    public string description;
 }
 
 public class IronSource

@@ -12,20 +12,12 @@ namespace UnityEngine
         private List<string> m_EventMethods = new List<string>();
 
         private Dictionary<string, object> m_Parameters = new Dictionary<string, object>();
-        private Dictionary<int, string> m_CurrentStates = new Dictionary<int, string>();
 
         /// <summary>Host call (not Unity): playing `state` sends `methodName` to the object, like a clip event.</summary>
         public void AddStateEvent(string state, string methodName)
         {
             m_EventStates.Add(state);
             m_EventMethods.Add(methodName);
-        }
-
-        /// <summary>Host call (not Unity): the state last played on the layer (-1 counts as 0), or null.</summary>
-        public string GetCurrentState(int layer)
-        {
-            string s;
-            return m_CurrentStates.TryGetValue(Math.Max(layer, 0), out s) ? s : null;
         }
 
         public void Play(string stateName)
@@ -36,7 +28,6 @@ namespace UnityEngine
         /// <summary>Events of the state fire at once, only while the animator is enabled and active.</summary>
         public void Play(string stateName, int layer)
         {
-            m_CurrentStates[Math.Max(layer, 0)] = stateName;
             if (!enabled || !gameObject.activeInHierarchy)
             {
                 return;
@@ -63,7 +54,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Parameters[name] = value;
         public float GetFloat(string name) => Get<float>(name);
         public void SetTrigger(string name) => m_Parameters[name] = true;
-        public void ResetTrigger(string name) => m_Parameters[name] = false;
     }
 
     public struct Keyframe

@@ -343,11 +343,6 @@ namespace UnityEngine
             Host.s_Invokes.RemoveAll(i => i.owner == (object)this && i.name == methodName);
         }
 
-        public bool IsInvoking(string methodName)
-        {
-            return Host.s_Invokes.Any(i => i.owner == (object)this && i.name == methodName);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             Coroutine c = new Coroutine { owner = this, routine = routine };
@@ -558,14 +553,9 @@ namespace UnityEngine
         UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, RightShift, LeftControl, RightControl
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
         public int fingerId;
-        public Vector2 position;
-        public Vector2 deltaPosition;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -597,16 +587,6 @@ namespace UnityEngine
         public static Touch[] touches
         {
             get { return new Touch[0]; }
-        }
-
-        public static int touchCount
-        {
-            get { return 0; }
-        }
-
-        public static Vector3 mousePosition
-        {
-            get { return Vector3.zero; }
         }
     }
 }

@@ -82,8 +82,6 @@ namespace UnityEngine
             m_SubMeshes[submesh] = (int[])tris.Clone();
         }
 
-        public int[] GetTriangles(int submesh) => (int[])m_SubMeshes[submesh].Clone();
-
         public Bounds bounds
         {
             get
@@ -203,20 +201,6 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        [SerializeField]
-        private bool m_Playing = true;
-
-        public bool isPlaying => m_Playing;
-
-        public void Play()
-        {
-            m_Playing = true;
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
-        }
     }
 
     public class AudioListener : Behaviour
