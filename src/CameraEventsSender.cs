@@ -120,8 +120,7 @@ public class CameraEventsSender : MonoBehaviour
         {
             return null;
         }
-        GameObject block = Engine.GetVoxelGameObject(info.GetVoxel().data);
-        return block != null ? block.GetComponent<VoxelEvents>() : null;
+        return Voxel.GetEvents(info.GetVoxel().data);
     }
 
     private bool IsOwn(Transform t)

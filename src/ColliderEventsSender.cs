@@ -17,8 +17,7 @@ public class ColliderEventsSender : MonoBehaviour
             return;
         }
 
-        GameObject block = Engine.GetVoxelGameObject(info.GetVoxel().data);
-        VoxelEvents events = block != null ? block.GetComponent<VoxelEvents>() : null;
+        VoxelEvents events = Voxel.GetEvents(info.GetVoxel().data);
         if (events != null)
         {
             if (m_LastInfo == null || m_LastInfo.chunk != info.chunk || !m_LastInfo.index.IsEqual(info.index))

@@ -228,8 +228,7 @@ namespace TelsaVel
                     {
                         Index index = new Index(x, y, z);
                         CustomVoxelData voxel = chunk.GetVoxel(index);
-                        GameObject block = voxel.data == 0 ? null : GetVoxelGameObject(voxel.data);
-                        VoxelEvents events = block != null ? block.GetComponent<VoxelEvents>() : null;
+                        VoxelEvents events = Voxel.GetEvents(voxel.data);
                         if (events == null)
                         {
                             continue;
@@ -306,13 +305,7 @@ namespace TelsaVel
         /// </summary>
         public static VoxelInfo PositionToVoxelInfo(Vector3 position)
         {
-            Index index = VectorToIndex(position);
-            Chunk chunk = GetChunk(new Index(FloorDiv(index.x), FloorDiv(index.y), FloorDiv(index.z)));
-            if (chunk == null)
-            {
-                return null;
-            }
-            return new VoxelInfo(ToLocal(index, chunk), chunk);
+            return WorldIndexToVoxelInfo(VectorToIndex(position), null);
         }
 
         /// <summary>
@@ -321,14 +314,20 @@ namespace TelsaVel
         /// </summary>
         public static VoxelInfo RaycastHitToVoxelInfo(RaycastHit hit)
         {
-            Index index = VectorToIndex(hit.point - hit.normal * 0.5f);
-            Index adjacent = VectorToIndex(hit.point + hit.normal * 0.5f);
+            return WorldIndexToVoxelInfo(VectorToIndex(hit.point - hit.normal * 0.5f), VectorToIndex(hit.point + hit.normal * 0.5f));
+        }
+
+        /// <summary>
+        /// World indexes made relative to the chunk holding `index`; null where no chunk is loaded.
+        /// </summary>
+        private static VoxelInfo WorldIndexToVoxelInfo(Index index, Index adjacent)
+        {
             Chunk chunk = GetChunk(new Index(FloorDiv(index.x), FloorDiv(index.y), FloorDiv(index.z)));
             if (chunk == null)
             {
                 return null;
             }
-            return new VoxelInfo(ToLocal(index, chunk), ToLocal(adjacent, chunk), chunk);
+            return new VoxelInfo(ToLocal(index, chunk), adjacent == null ? null : ToLocal(adjacent, chunk), chunk);
         }
 
         private static Index ToLocal(Index index, Chunk chunk)

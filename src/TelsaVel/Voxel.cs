@@ -65,7 +65,10 @@ namespace TelsaVel
             info.SetVoxel(0, 0, true);
         }
 
-        static VoxelEvents GetEvents(ushort id)
+        /// <summary>
+        /// The events of a block id; null for a block without them (air).
+        /// </summary>
+        public static VoxelEvents GetEvents(ushort id)
         {
             GameObject block = Engine.GetVoxelGameObject(id);
             return block != null ? block.GetComponent<VoxelEvents>() : null;
