@@ -102,13 +102,9 @@ public static class Program
 
     static string Frames(int count)
     {
-        int done = 0;
-        while (done < count && !Host.HasQuit)
-        {
-            Host.Frame();
-            done++;
-        }
-        return "ran " + done + " frames, time " + Time.time.ToString("0.00", Inv) + (Host.HasQuit ? ", the game has quit" : "");
+        int start = Time.frameCount;
+        Host.Frames(count);
+        return "ran " + (Time.frameCount - start) + " frames, time " + Time.time.ToString("0.00", Inv) + (Host.HasQuit ? ", the game has quit" : "");
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ public static class Scenes
     static void BuildScene1()
     {
         Engine engine = new GameObject("Engine").AddComponent<Engine>();
-        engine.Blocks = MakeBlocks(engine);
+        engine.Blocks = MakeBlocks();
         engine.ChunkObject = MakeChunk();
         engine.m_BannerInfo = new GameObject("BannerInfo").AddComponent<BannerInfo>();
         engine.m_CharacterData = new GameObject("CharacterData").AddComponent<CharacterData>();
@@ -57,7 +57,7 @@ public static class Scenes
     }
 
     #region Blocks
-    static GameObject[] MakeBlocks(Engine engine)
+    static GameObject[] MakeBlocks()
     {
         GameObject[] blocks = new GameObject[129];
         Block(blocks, 0, Transparency.semiTransparent, false);
@@ -110,16 +110,13 @@ public static class Scenes
             Block<VoxelCharacterEvents>(blocks, 15 + i, Transparency.semiTransparent, true).SpawnableItem = creatures[i].gameObject;
         }
 
+        // The ids of the Engine's water lists: sources 19-30, middles 31-38, ends 39-42.
         for (int id = 19; id <= 42; id++)
         {
             VoxelWaterEvents water = Block<VoxelWaterEvents>(blocks, id, Transparency.semiTransparent, true);
             water.GetComponent<Voxel>().VSubmeshIndex = 1;
             water.m_type = id <= 30 ? VoxelWaterEvents.Type.Source : id <= 38 ? VoxelWaterEvents.Type.Middle : VoxelWaterEvents.Type.End;
         }
-        engine.m_SourceTopWaters = Ids(19, 6);
-        engine.m_SourceBottomWaters = Ids(25, 6);
-        engine.m_MiddleWaters = Ids(31, 8);
-        engine.m_EndWaters = Ids(39, 4);
 
         Block<DefaultVoxelEvents>(blocks, 128, Transparency.solid, false).particleBlockId = 128;
         return blocks;
@@ -137,16 +134,6 @@ public static class Scenes
     static T Block<T>(GameObject[] blocks, int id, Transparency transparency, bool passable) where T : DefaultVoxelEvents
     {
         return Block(blocks, id, transparency, passable).gameObject.AddComponent<T>();
-    }
-
-    static ushort[] Ids(int first, int count)
-    {
-        ushort[] ids = new ushort[count];
-        for (int i = 0; i < count; i++)
-        {
-            ids[i] = (ushort)(first + i);
-        }
-        return ids;
     }
 
     /// <summary>
