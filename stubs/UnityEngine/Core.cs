@@ -311,11 +311,6 @@ namespace UnityEngine
                     Host.Send(mb, "OnEnable");
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_Enabled && gameObject.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour

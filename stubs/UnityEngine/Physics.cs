@@ -16,11 +16,6 @@ namespace UnityEngine
             extents = size * 0.5f;
         }
 
-        public Vector3 size
-        {
-            get { return extents * 2f; }
-        }
-
         public Vector3 min
         {
             get { return center - extents; }

@@ -82,23 +82,6 @@ namespace UnityEngine
             m_SubMeshes[submesh] = (int[])tris.Clone();
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                if (m_Vertices.Length == 0)
-                {
-                    return new Bounds(Vector3.zero, Vector3.zero);
-                }
-                Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
-                foreach (Vector3 v in m_Vertices)
-                {
-                    b.Encapsulate(v);
-                }
-                return b;
-            }
-        }
-
         public void Clear()
         {
             m_Vertices = new Vector3[0];

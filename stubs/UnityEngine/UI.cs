@@ -13,34 +13,13 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public class UnityEvent
-    {
-        private List<UnityAction> m_Listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) => m_Listeners.Add(call);
-        public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
-        public void RemoveAllListeners() => m_Listeners.Clear();
-
-        public void Invoke()
-        {
-            foreach (UnityAction a in m_Listeners.ToArray())
-            {
-                a();
-            }
-        }
-    }
 
     public class UnityEvent<T0>
     {
         private List<UnityAction<T0>> m_Listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => m_Listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Listeners.Remove(call);
-        public void RemoveAllListeners() => m_Listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -68,12 +47,7 @@ namespace UnityEngine.UI
 
     public class Button : Behaviour
     {
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
         public bool interactable = true;
-        public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
     public class Slider : Behaviour
