@@ -53,10 +53,10 @@ static class Game
         return condition();
     }
 
-    /// <summary>Runs frames until no chunk mesh is being built on the worker threads.</summary>
+    /// <summary>Runs frames until no chunk mesh is being built on the worker threads or waits to be.</summary>
     public static void Settle()
     {
-        for (int i = 0; i < 500 && UnityEngine.Object.FindObjectsOfType<ChunkMeshCreator>().Any(c => c.enabled); i++)
+        for (int i = 0; i < 500 && UnityEngine.Object.FindObjectsOfType<Chunk>().Any(c => c.IsBuilding); i++)
         {
             Thread.Sleep(2);
             Host.Frame();
