@@ -267,6 +267,18 @@ public class WorldJobsTests
     }
 
     [Fact]
+    public void Water_ARaisedSourceClosesOnceItsSidesAreFilled()
+    {
+        Game.Start();
+        Place(1, V(0, 8.5f, 3));
+        Place(19, V(0, 9.5f, 3));
+        Game.Run("wait 3");
+        Game.Settle();
+        Assert.Equal(24, Game.BlockAt(V(0, 10, 3)));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void SaveFormats_PlayerAndCreaturesReadBack()
     {
         Game.Start();

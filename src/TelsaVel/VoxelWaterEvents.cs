@@ -744,14 +744,15 @@ namespace TelsaVel{
 					adjIndex = chunk . GetAdjacentIndex(voxelIndex, (Direction)i);
 					adjData = chunk.GetVoxel( adjIndex ).data;
 					
-					if(NeedEmptySide(adjData, (Direction)i, voxelData.dir, chunk.GetVoxel(adjIndex).dir)){
-						//it's empty so, needwater.
-						emptyDirs.Add((Direction)i);
-					}
-					
 					if(NeedWaterSide(adjData, (Direction)i, voxelData.dir)){
 						//Yes We need water.
 						PutAdjacentWater(chunk, adjIndex, (Direction)i);
+					}
+					
+					adjData = chunk.GetVoxel( adjIndex ).data;
+					if(NeedEmptySide(adjData, (Direction)i, voxelData.dir, chunk.GetVoxel(adjIndex).dir)){
+						//it's empty so, needwater.
+						emptyDirs.Add((Direction)i);
 					}
 				}
 				
