@@ -12,10 +12,13 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 public static class Program
 {
-    const string Usage = "commands: frames N | wait SECONDS | hold KEY FRAMES | mouse DX DY | call Type.Method [ARG...] | "
+    const string Usage = "commands: frames N | wait SECONDS | hold KEY FRAMES | mouse DX DY | press PATH | call Type.Method [ARG] | "
         + "type PATH TEXT | slide PATH VALUE | notify KEY=VALUE... | pause | resume | show | block X Y Z | quit";
 
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+    // The argument types a UI element's event can hand to the method wired to it.
+    static readonly Type[] Wireable = { typeof(int), typeof(float), typeof(bool), typeof(string) };
 
     public static void Main(string[] args)
     {
@@ -67,6 +70,8 @@ public static class Program
             case "mouse":
                 Host.SetMouse(float.Parse(w[1], Inv), float.Parse(w[2], Inv));
                 return "mouse moved, " + Frames(1);
+            case "press":
+                return Press(w[1]);
             case "call":
                 return Call(w);
             case "type":
@@ -108,8 +113,30 @@ public static class Program
     }
 
     /// <summary>
-    /// Calls a public method on the scene's object of that type (or a static one), as the UI
-    /// element wired to it would.
+    /// Taps the button at a scene path, as a finger does: a hidden or disabled button does nothing.
+    /// </summary>
+    static string Press(string path)
+    {
+        Button button = Find(path).GetComponent<Button>();
+        if (button == null)
+        {
+            return "refused: " + path + " is not a button";
+        }
+        if (!button.gameObject.activeInHierarchy)
+        {
+            return "refused: " + path + " is not shown";
+        }
+        if (!button.interactable)
+        {
+            return "refused: " + path + " is not interactable";
+        }
+        button.onClick.Invoke();
+        return "pressed " + path;
+    }
+
+    /// <summary>
+    /// Calls a public method of the scene's component of a type of the game's own code, as the UI
+    /// element wired to it would: with no argument or one int, float, bool or string.
     /// </summary>
     static string Call(string[] w)
     {
@@ -117,75 +144,42 @@ public static class Program
         Type type = FindType(w[1].Substring(0, dot));
         string name = w[1].Substring(dot + 1);
         MethodInfo method = null;
-        foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+        foreach (MethodInfo m in type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
         {
-            if (m.Name == name && m.GetParameters().Length == w.Length - 2)
+            ParameterInfo[] p = m.GetParameters();
+            if (m.Name == name && m.DeclaringType.Assembly == type.Assembly && p.Length == w.Length - 2
+                && (p.Length == 0 || (p.Length == 1 && Array.IndexOf(Wireable, p[0].ParameterType) >= 0)))
             {
                 method = m;
             }
         }
         if (method == null)
         {
-            return "no method " + w[1] + " with " + (w.Length - 2) + " arguments";
+            return "no method " + w[1] + " with " + (w.Length - 2) + " arguments that a UI element can call";
         }
-        object target = null;
-        if (!method.IsStatic)
+        UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
+        if (found.Length == 0)
         {
-            UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
-            if (found.Length == 0)
-            {
-                return "no " + type.Name + " in the scene";
-            }
-            target = found[0];
+            return "no " + type.Name + " in the scene";
         }
-        ParameterInfo[] parameters = method.GetParameters();
-        object[] args = new object[parameters.Length];
-        for (int i = 0; i < args.Length; i++)
-        {
-            args[i] = Convert(w[i + 2], parameters[i].ParameterType);
-        }
-        object result = method.Invoke(target, args);
+        object[] args = w.Length > 2 ? new object[] { System.Convert.ChangeType(w[2], method.GetParameters()[0].ParameterType, Inv) } : new object[0];
+        object result = method.Invoke(found[0], args);
         return "called " + w[1] + (method.ReturnType == typeof(void) ? "" : " -> " + result);
     }
 
+    /// <summary>
+    /// A component type of the game's own code.
+    /// </summary>
     static Type FindType(string name)
     {
-        foreach (Assembly assembly in new Assembly[] { typeof(UI_Controller).Assembly, typeof(GameObject).Assembly })
+        foreach (Type t in typeof(UI_Controller).Assembly.GetTypes())
         {
-            foreach (Type t in assembly.GetTypes())
+            if ((t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t))
             {
-                if (t.FullName == name || t.Name == name)
-                {
-                    return t;
-                }
+                return t;
             }
         }
-        throw new ArgumentException("no type " + name);
-    }
-
-    static object Convert(string s, Type type)
-    {
-        if (type == typeof(string))
-        {
-            return s;
-        }
-        if (type.IsEnum)
-        {
-            return Enum.Parse(type, s, true);
-        }
-        if (type == typeof(GameObject))
-        {
-            return Find(s).gameObject;
-        }
-        if (type == typeof(Transform))
-        {
-            return Find(s);
-        }
-        if (typeof(Component).IsAssignableFrom(type))
-        {
-            return Find(s).GetComponent(type);
-        }
-        return System.Convert.ChangeType(s, type, Inv);
+        throw new ArgumentException("no component type " + name + " in the game");
     }
 
     /// <summary>

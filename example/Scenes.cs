@@ -2,6 +2,7 @@
 // out: the host builds them in code. Art is a blank placeholder (a plain cube mesh, empty materials
 // and sprites); the objects, components, names and references are the ones the code looks up.
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using TelsaVel;
 
@@ -59,7 +60,7 @@ public static class Scenes
     #region Blocks
     static GameObject[] MakeBlocks()
     {
-        GameObject[] blocks = new GameObject[129];
+        GameObject[] blocks = new GameObject[139];
         Block(blocks, 0, Transparency.semiTransparent, false);
         for (int id = 1; id <= 4; id++)
         {
@@ -118,7 +119,10 @@ public static class Scenes
             water.m_type = id <= 30 ? VoxelWaterEvents.Type.Source : id <= 38 ? VoxelWaterEvents.Type.Middle : VoxelWaterEvents.Type.End;
         }
 
-        Block<DefaultVoxelEvents>(blocks, 128, Transparency.solid, false).particleBlockId = 128;
+        foreach (int id in new int[] { 128, 138 })
+        {
+            Block<DefaultVoxelEvents>(blocks, id, Transparency.solid, false).particleBlockId = id;
+        }
         return blocks;
     }
 
@@ -249,7 +253,7 @@ public static class Scenes
         inventory.AddComponent<Inventory>();
         player.m_BlockInventory = inventory;
         Transform items = Child(inventory.transform, "Blocks").transform;
-        foreach (int id in new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 19, 128 })
+        foreach (int id in new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 19, 128, 138 })
         {
             Child(items, "Block_" + id, false);
         }
@@ -339,21 +343,20 @@ public static class Scenes
         }
         foreach (int id in new int[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 19 })
         {
-            BlockButton(lists[0], "Btn_Block_" + id);
+            BlockButton(lists[0], "Btn_Block_" + id, ui.ChooseBlock);
         }
         for (int id = 15; id <= 18; id++)
         {
-            BlockButton(lists[2], "Btn_Block_" + id);
+            BlockButton(lists[2], "Btn_Block_" + id, ui.ChooseBlock);
         }
-        Ui<Image>(BlockButton(lists[1], "Btn_Block_128"), "USD");
-        Ui<Image>(BlockButton(lists[1], "Btn_BuyAll"), "USD");
+        foreach (string name in new string[] { "Btn_Block_128", "Btn_Block_138", "Btn_BuyAll" })
+        {
+            Ui<Image>(BlockButton(lists[1], name, ui.ChoosePremiumBlock), "USD");
+        }
         ui.m_GreenUSD = Sprite("GreenUSD");
         ui.m_GreyUSD = Sprite("GreyUSD");
-        UI_Controller.PremiumBlockProps fridge = new UI_Controller.PremiumBlockProps();
-        fridge.blockSprite = Sprite("block_128");
-        fridge.packType = UI_Controller.PremiumBlockProps.PackType.Pack_1;
-        fridge.blockName = "Fridge";
-        ui.m_PremiumBlocks.Add(fridge);
+        ui.m_PremiumBlocks.Add(PremiumBlock(128, UI_Controller.PremiumBlockProps.PackType.Pack_1, "Fridge"));
+        ui.m_PremiumBlocks.Add(PremiumBlock(138, UI_Controller.PremiumBlockProps.PackType.None, "Lamp"));
         ui.defaultBtn_Block = lists[0].Find("Btn_Block_1").gameObject;
         ui.m_SelectIcon = Ui<Image>(menu, "SelectIcon").gameObject;
         ui.inventory = player.m_BlockInventory.GetComponent<Inventory>();
@@ -396,11 +399,11 @@ public static class Scenes
         ui.sliderTime.maxValue = 1;
         Text timeText = Label(options, "TimeText", "");
         ui.sliderTime.onValueChanged.AddListener(v => ui.OnTimeChange(timeText));
-        ui.btn_Movement = Choice(options, "Btn_Movement", 0, "Walk", "Fly");
-        ui.btn_Sound = Choice(options, "Btn_Sound", 0, "On", "Off");
-        ui.btn_Clouds = Choice(options, "Btn_Clouds", 0, "On", "Off");
-        ui.btn_Notifications = Choice(options, "Btn_Notifications", 0, "On", "Off");
-        ui.btn_DrawDistance = Choice(options, "Btn_DrawDistance", 0, "4", "6", "8");
+        ui.btn_Movement = Choice(ui, options, "Btn_Movement", 0, "Walk", "Fly");
+        ui.btn_Sound = Choice(ui, options, "Btn_Sound", 0, "On", "Off");
+        ui.btn_Clouds = Choice(ui, options, "Btn_Clouds", 0, "On", "Off");
+        ui.btn_Notifications = Choice(ui, options, "Btn_Notifications", 0, "On", "Off");
+        ui.btn_DrawDistance = Choice(ui, options, "Btn_DrawDistance", 0, "4", "6", "8");
         ui.m_DayNightCycle = sun;
 
         // New world.
@@ -408,8 +411,8 @@ public static class Scenes
         Transform newTerrain = ui.newTerrainPanel.transform;
         ui.hint_TerrainName = Label(newTerrain, "Hint_TerrainName", "Enter a name", false).gameObject;
         ui.inputField_TerrainName = Ui<InputField>(newTerrain, "InputField_TerrainName");
-        ui.btn_TerrainType = Choice(newTerrain, "Btn_TerrainType", 0, "Flat", "Hills");
-        ui.btn_WorldSize = Choice(newTerrain, "Btn_WorldSize", 1, "Small", "Medium", "Large");
+        ui.btn_TerrainType = Choice(ui, newTerrain, "Btn_TerrainType", 0, "Flat", "Hills");
+        ui.btn_WorldSize = Choice(ui, newTerrain, "Btn_WorldSize", 1, "Small", "Medium", "Large");
 
         // Select world.
         ui.selectTerrainPanel = Child(canvas, "SelectTerrainPanel", false);
@@ -422,20 +425,33 @@ public static class Scenes
         ui.m_DeleteWorld = Label(select, "DeleteWorld", "Delete this world?", false).gameObject;
     }
 
-    static Transform BlockButton(Transform list, string name)
+    /// <summary>
+    /// A block button, wired to the handler that takes the button itself.
+    /// </summary>
+    static Transform BlockButton(Transform list, string name, UnityAction<GameObject> choose)
     {
         GameObject button = Child(list, name);
         button.AddComponent<Image>();
-        button.AddComponent<Button>();
+        button.AddComponent<Button>().onClick.AddListener(() => choose(button));
         return button.transform;
     }
 
+    static UI_Controller.PremiumBlockProps PremiumBlock(int id, UI_Controller.PremiumBlockProps.PackType pack, string name)
+    {
+        UI_Controller.PremiumBlockProps props = new UI_Controller.PremiumBlockProps();
+        props.blockSprite = Sprite("block_" + id);
+        props.packType = pack;
+        props.blockName = name;
+        return props;
+    }
+
     /// <summary>
-    /// A button that cycles through its children, one of them active.
+    /// A button that cycles through its children, one of them active, wired to NextTypeofButton.
     /// </summary>
-    static Transform Choice(Transform parent, string name, int active, params string[] choices)
+    static Transform Choice(UI_Controller ui, Transform parent, string name, int active, params string[] choices)
     {
         Transform button = Ui<Button>(parent, name).transform;
+        button.GetComponent<Button>().onClick.AddListener(() => ui.NextTypeofButton(button));
         for (int i = 0; i < choices.Length; i++)
         {
             Label(button, choices[i], name.Substring(4) + ": " + choices[i], i == active);

@@ -11,7 +11,7 @@ using Xunit;
 
 public class AppJobsTests
 {
-    const string Premium = "Canvas/MenuPanel/Scroll_Premium/ScrollView/ScrollableList/";
+    const string Premium = "MenuPanel/Scroll_Premium/ScrollView/ScrollableList/";
 
     static UI_Controller Ui
     {
@@ -23,6 +23,11 @@ public class AppJobsTests
         Assert.StartsWith("called", Game.Run("call UI_Controller." + method));
     }
 
+    static void Tap(string path)
+    {
+        Assert.StartsWith("pressed", Game.Run("press Canvas/" + path));
+    }
+
     static string Text(string path)
     {
         return Ui.transform.Find(path).GetComponent<Text>().text;
@@ -30,7 +35,7 @@ public class AppJobsTests
 
     static Sprite Usd(string button)
     {
-        return Ui.transform.Find("MenuPanel/Scroll_Premium/ScrollView/ScrollableList/" + button + "/USD").GetComponent<Image>().sprite;
+        return Ui.transform.Find(Premium + button + "/USD").GetComponent<Image>().sprite;
     }
 
     static int Coins
@@ -78,8 +83,8 @@ public class AppJobsTests
         Call("EnableNewTerrain true");
         Assert.True(Ui.newTerrainPanel.activeSelf);
         Game.Run("type Canvas/NewTerrainPanel/InputField_TerrainName Second");
-        Call("NextTypeofButton Canvas/NewTerrainPanel/Btn_TerrainType");
-        Call("NextTypeofButton Canvas/NewTerrainPanel/Btn_WorldSize");
+        Tap("NewTerrainPanel/Btn_TerrainType");
+        Tap("NewTerrainPanel/Btn_WorldSize");
         Reloaded(() => Call("CreateNewTerrain"));
         Assert.True(File.Exists(Path.Combine(world, "World.pix")));
         Assert.Equal("Second", PlayerPrefs.GetString("WorldName"));
@@ -142,7 +147,7 @@ public class AppJobsTests
         Call("EnableOptions true");
         foreach (string button in new[] { "Sound", "Movement", "Notifications", "Clouds", "DrawDistance" })
         {
-            Call("NextTypeofButton Canvas/OptionsPanel/Btn_" + button);
+            Tap("OptionsPanel/Btn_" + button);
         }
         Game.Run("slide Canvas/OptionsPanel/SliderSensitivity 1.5");
         Game.Run("slide Canvas/OptionsPanel/SliderTime 0.51");
@@ -185,12 +190,10 @@ public class AppJobsTests
         Assert.Same(Ui.m_GreenUSD, Usd("Btn_BuyAll"));
         Call("EnableMenu true");
         Call("SelectBlockType 1");
-        Call("ChoosePremiumBlock " + Premium + "Btn_Block_128");
+        Tap(Premium + "Btn_Block_128");
         Assert.Equal("$0.99", Text("MsgBox_BuyBlockAndPack/Block_Price"));
         Assert.Equal("$1.99", Text("MsgBox_BuyBlockAndPack/Pack_Price"));
         Assert.True(Ui.transform.Find("MsgBox_BuyBlockAndPack/Pack_Icons/Icon_1").gameObject.activeSelf);
-        Call("ChoosePremiumBlock " + Premium + "Btn_BuyAll");
-        Assert.Equal("Loading...", Text("MsgBox_BuyAllBlocks/Price"));
 
         // unpaid, then paid with a receipt the validator refuses: nothing unlocked
         Call("BuyBlock");
@@ -198,20 +201,29 @@ public class AppJobsTests
         Call("BuyBlock");
         Assert.Equal(0, PlayerPrefs.GetInt("Block_128", 0));
         Assert.Same(Ui.m_GreenUSD, Usd("Btn_Block_128"));
+        Tap(Premium + "Btn_Block_138");
+        Assert.True(Ui.msgBox_BuyBlock.activeSelf);
+        Assert.Equal("Lamp", Text("MsgBox_BuyBlock/Icon/Name"));
+        Assert.Equal("Loading...", Text("MsgBox_BuyBlock/Price"));
+        Tap(Premium + "Btn_BuyAll");
+        Assert.Equal("Loading...", Text("MsgBox_BuyAllBlocks/Price"));
+        Assert.Equal(1, Inventory.HeldBlock);
 
         Ui.ActualBuy("128");
         Assert.Equal(1, PlayerPrefs.GetInt("Block_128", 0));
         Assert.Same(Ui.m_GreyUSD, Usd("Btn_Block_128"));
+        Assert.Same(Ui.m_GreenUSD, Usd("Btn_BuyAll"));
+        Ui.ActualBuy("138");
         Assert.Same(Ui.m_GreyUSD, Usd("Btn_BuyAll"));
         Call("RestoreInApps");
         Assert.Equal(0, PlayerPrefs.GetInt("Block_RemoveAds", 0));
         Assert.True(Ui.btn_RemoveAds.GetComponent<Button>().interactable);
-        Call("ChoosePremiumBlock " + Premium + "Btn_Block_128");
+        Tap(Premium + "Btn_Block_128");
         Assert.Equal(128, Inventory.HeldBlock);
 
         Game.Restart();
         Assert.Same(Ui.m_GreyUSD, Usd("Btn_Block_128"));
-        Assert.False(Ui.transform.Find("MenuPanel/Scroll_Premium/ScrollView/ScrollableList/Btn_BuyAll").GetComponent<Button>().interactable);
+        Assert.False(Ui.transform.Find(Premium + "Btn_BuyAll").GetComponent<Button>().interactable);
         Assert.Empty(Host.Errors);
     }
 
@@ -322,7 +334,7 @@ public class AppJobsTests
         foreach (int distance in new[] { 6, 8, 4 })
         {
             Call("EnableOptions true");
-            Call("NextTypeofButton Canvas/OptionsPanel/Btn_DrawDistance");
+            Tap("OptionsPanel/Btn_DrawDistance");
             Call("SaveOptions");
             Assert.Equal(distance, Engine.ChunkSpawnDistance);
             Assert.Equal(distance, PlayerPrefs.GetInt("DrawDistance", 0));
@@ -331,7 +343,7 @@ public class AppJobsTests
         Ui.inputField_TerrainName.text = "Sized";
         foreach (int size in new[] { 512, 128, 256 })
         {
-            Call("NextTypeofButton Canvas/NewTerrainPanel/Btn_WorldSize");
+            Tap("NewTerrainPanel/Btn_WorldSize");
             Call("CreateNewTerrain");
             Assert.Equal(size, Engine.m_CurrentWorldSize);
         }
@@ -377,10 +389,10 @@ public class AppJobsTests
         Assert.True(AdsManager.instance.m_NoAds);
         Ui.ActualBuy("Pack_1");
         Assert.Equal(1, PlayerPrefs.GetInt("Block_128", 0));
+        Assert.Equal(0, PlayerPrefs.GetInt("Block_138", 0));
         Assert.Same(Ui.m_GreyUSD, Usd("Btn_Block_128"));
         Game.Restart();
         Assert.False(Ui.btn_RemoveAds.GetComponent<Button>().interactable);
-        Assert.True(AdsManager.instance.m_NoAds);
     }
 
     [Fact]

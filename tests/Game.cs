@@ -87,11 +87,13 @@ static class Game
         return Engine.PositionToVoxelInfo(position).GetVoxel().data;
     }
 
-    /// <summary>Chooses a block in the menu, as its button does.</summary>
+    /// <summary>Chooses a block: opens the menu on its tab and taps its button.</summary>
     public static void Choose(int id)
     {
-        string list = id == 128 ? "Scroll_Premium" : id >= 15 && id <= 18 ? "Scroll_Creatures" : "Scroll_Blocks";
-        Run("call UI_Controller.ChooseBlock Canvas/MenuPanel/" + list + "/ScrollView/ScrollableList/Btn_Block_" + id);
+        bool creature = id >= 15 && id <= 18;
+        Run("call UI_Controller.EnableMenu true");
+        Run("call UI_Controller.SelectBlockType " + (creature ? 2 : 0));
+        Run("press Canvas/MenuPanel/" + (creature ? "Scroll_Creatures" : "Scroll_Blocks") + "/ScrollView/ScrollableList/Btn_Block_" + id);
     }
 
     /// <summary>Presses and releases the add (or remove) button, then lets the meshes settle.</summary>

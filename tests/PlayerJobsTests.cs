@@ -102,7 +102,7 @@ public class PlayerJobsTests
     {
         Game.Start();
         Game.Run("call UI_Controller.EnableOptions true");
-        Game.Run("call UI_Controller.NextTypeofButton Canvas/OptionsPanel/Btn_Movement");
+        Game.Run("press Canvas/OptionsPanel/Btn_Movement");
         Game.Run("call UI_Controller.SaveOptions");
         Assert.True(P.bCanFly);
         Game.Run("hold Space 20");
@@ -173,7 +173,7 @@ public class PlayerJobsTests
         Game.Run("mouse 10 0");
         Assert.Equal(97.5, P.transform.eulerAngles.y, 1);
 
-        Game.Run("call PlayerController.SetCameraMode ThirdPerson");
+        P.SetCameraMode(PlayerController.CameraMode.ThirdPerson);
         Assert.True(P.thirdPerson.camera.activeSelf && P.thirdPerson.character.activeSelf);
         Assert.False(P.firstPerson.camera.activeSelf);
         Game.Run("mouse 10 0");

@@ -13,7 +13,18 @@ namespace UnityEngine
 
 namespace UnityEngine.Events
 {
+    public delegate void UnityAction();
+
     public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        private UnityAction m_Calls;
+
+        public void AddListener(UnityAction call) => m_Calls += call;
+
+        public void Invoke() => m_Calls?.Invoke();
+    }
 
     public class UnityEvent<T0>
     {
@@ -48,6 +59,7 @@ namespace UnityEngine.UI
     public class Button : Behaviour
     {
         public bool interactable = true;
+        public UnityEvent onClick = new UnityEvent();
     }
 
     public class Slider : Behaviour
