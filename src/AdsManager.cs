@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds whether ads are removed (bought through RemoveAds).
+/// Holds whether ads were removed by a RemoveAds purchase in this run.
 /// </summary>
 public class AdsManager : MonoBehaviour
 {
@@ -12,6 +12,5 @@ public class AdsManager : MonoBehaviour
     void Awake()
     {
         instance = this;
-        m_NoAds = PlayerPrefs.GetInt("Block_RemoveAds", 0) == 1;
     }
 }

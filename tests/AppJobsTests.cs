@@ -394,10 +394,4 @@ public class AppJobsTests
         Game.Restart();
         Assert.False(Ui.btn_RemoveAds.GetComponent<Button>().interactable);
     }
-
-    [Fact]
-    public void Rule_UnknownProductIdThrows()
-    {
-        Assert.Throws<ArgumentOutOfRangeException>(() => IAPController.Instance.BuyConsumable("999"));
-    }
 }

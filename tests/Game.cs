@@ -43,24 +43,33 @@ static class Game
         Settle();
     }
 
-    /// <summary>Runs frames until the condition holds (at most max frames); tells whether it held.</summary>
+    /// <summary>
+    /// Runs frames until the condition holds (at most max frames); tells whether it held. The host's
+    /// frames take no time, so while a chunk mesh is being built on the worker threads or waits to
+    /// be, each frame first leaves the builders 2 ms, as a real frame's time would.
+    /// </summary>
     public static bool Until(Func<bool> condition, int max)
     {
         for (int i = 0; i < max && !condition(); i++)
         {
+            if (Building)
+            {
+                Thread.Sleep(2);
+            }
             Host.Frame();
         }
         return condition();
     }
 
-    /// <summary>Runs frames until no chunk mesh is being built on the worker threads or waits to be.</summary>
+    static bool Building
+    {
+        get { return UnityEngine.Object.FindObjectsOfType<Chunk>().Any(c => c.IsBuilding); }
+    }
+
+    /// <summary>Runs frames until no chunk mesh is being built or waits to be, then one more.</summary>
     public static void Settle()
     {
-        for (int i = 0; i < 500 && UnityEngine.Object.FindObjectsOfType<Chunk>().Any(c => c.IsBuilding); i++)
-        {
-            Thread.Sleep(2);
-            Host.Frame();
-        }
+        Until(() => !Building, 500);
         Host.Frame();
     }
 
@@ -72,10 +81,10 @@ static class Game
 
     public static GameObject Camera
     {
-        get { return Player.cameraMode == PlayerController.CameraMode.ThirdPerson ? Player.thirdPerson.camera : Player.firstPerson.camera; }
+        get { return Player.firstPerson.camera; }
     }
 
-    /// <summary>Turns the active camera to a point and runs a frame, so the block there is looked at.</summary>
+    /// <summary>Turns the first-person camera to a point and runs a frame, so the block there is looked at.</summary>
     public static void Look(Vector3 point)
     {
         Camera.transform.LookAt(point);
@@ -107,14 +116,6 @@ static class Game
     /// <summary>A private field of the game's own code, for state the screen shows but no member gives.</summary>
     public static T Field<T>(object owner, string name)
     {
-        for (Type t = owner.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                return (T)f.GetValue(owner);
-            }
-        }
-        throw new ArgumentException(name);
+        return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
     }
 }

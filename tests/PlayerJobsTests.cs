@@ -195,7 +195,7 @@ public class PlayerJobsTests
         Assert.True(ui.m_BlocksScroll[2].activeSelf);
         Assert.False(ui.m_BlocksScroll[0].activeSelf);
         Game.Run("call UI_Controller.SelectBlockType 0");
-        Scrollbar bar = ui.m_BlocksScroll[0].GetComponentInChildren<ScrollRect>().verticalScrollbar;
+        Scrollbar bar = ui.m_BlocksScroll[0].transform.Find("ScrollView").GetComponent<ScrollRect>().verticalScrollbar;
         Game.Run("call UI_Controller.MoveUp true");
         Game.Run("frames 10");
         Game.Run("call UI_Controller.MoveUp false");

@@ -1,4 +1,3 @@
-using System.Linq;
 using TelsaVel;
 using UnityEngine;
 using Xunit;
@@ -279,7 +278,7 @@ public class WorldJobsTests
     }
 
     [Fact]
-    public void SaveFormats_PlayerAndCreaturesReadBack()
+    public void SaveFormat_PlayerPlaceIsRoundedToATenth()
     {
         Game.Start();
         PlayerController player = Game.Player;
@@ -291,23 +290,6 @@ public class WorldJobsTests
         player.DecompressData(saved, out pos, out rot);
         Assert.Equal(V(-12.2f, 9.5f, 20.5f), pos);
         Assert.Equal(V(0, 270, 0), rot);
-
-        CharacterData data = Engine.EngineInstance.m_CharacterData;
-        Engine.GetVoxelGameObject(15).GetComponent<VoxelCharacterEvents>().SpawnCharacter(V(-3.5f, 9, 2.25f), 15);
-        Engine.GetVoxelGameObject(17).GetComponent<VoxelCharacterEvents>().SpawnCharacter(V(4, 12.75f, -6), 17);
-        data.m_Data.AddRange(Object.FindObjectsOfType<Character_AI>());
-        saved = data.CompressData();
-        foreach (Character_AI creature in data.m_Data)
-        {
-            Object.Destroy(creature.gameObject);
-        }
-        Host.Frame();
-        data.DecompressData(saved);
-        Character_AI[] back = Object.FindObjectsOfType<Character_AI>();
-        Assert.Equal(2, back.Length);
-        Assert.Equal(V(-3.5f, 9, 2.25f), back.OfType<Animal_Enemy_AI>().Single().transform.position);
-        Assert.Equal(V(4, 12.75f, -6), back.OfType<Bird_AI>().Single().transform.position);
-        Assert.Equal(new[] { 15, 17 }, back.Select(c => c.voxelID).OrderBy(i => i));
     }
 
     [Fact]

@@ -115,10 +115,9 @@ namespace TelsaVel
             {
                 yield return null;
             }
-            CharacterData data = GetCharacterData();
-            if (data != null)
+            if (m_CharacterData != null)
             {
-                data.LoadData();
+                m_CharacterData.LoadData();
             }
             m_CharactersLoaded = true;
         }
@@ -133,15 +132,6 @@ namespace TelsaVel
                 }
             }
             return false;
-        }
-
-        private CharacterData GetCharacterData()
-        {
-            if (m_CharacterData == null)
-            {
-                m_CharacterData = FindObjectOfType<CharacterData>();
-            }
-            return m_CharacterData;
         }
 
         #endregion
@@ -454,12 +444,11 @@ namespace TelsaVel
             {
                 Global.playerController.SavePlayerData();
             }
-            CharacterData data = GetCharacterData();
-            if (data != null && m_CharactersLoaded)
+            if (m_CharacterData != null && m_CharactersLoaded)
             {
-                data.m_Data.Clear();
-                data.m_Data.AddRange(FindObjectsOfType<Character_AI>());
-                data.SaveData();
+                m_CharacterData.m_Data.Clear();
+                m_CharacterData.m_Data.AddRange(FindObjectsOfType<Character_AI>());
+                m_CharacterData.SaveData();
             }
         }
 

@@ -6,14 +6,10 @@ namespace UTNotifications
 {
     public class Button
     {
-        public string title;
-        public IDictionary<string, string> userData;
     }
 
     public class ReceivedNotification
     {
-        public string title;
-        public string text;
         public int id;
         public IDictionary<string, string> userData;
     }
@@ -67,7 +63,7 @@ namespace UTNotifications
         {
             CancelNotification(id);
             Scheduled scheduled = new Scheduled();
-            scheduled.notification = new ReceivedNotification { title = title, text = text, id = id, userData = userData == null ? null : new Dictionary<string, string>(userData) };
+            scheduled.notification = new ReceivedNotification { id = id, userData = userData == null ? null : new Dictionary<string, string>(userData) };
             scheduled.dueTime = Time.time + firstTriggerInSeconds;
             scheduled.interval = intervalSeconds;
             m_Scheduled.Add(scheduled);
@@ -86,7 +82,7 @@ namespace UTNotifications
         /// <summary>Host hook: a push notification with this user data arrives.</summary>
         public void DeliverPush(IDictionary<string, string> userData)
         {
-            Receive(new List<ReceivedNotification> { new ReceivedNotification { title = "", text = "", userData = userData } });
+            Receive(new List<ReceivedNotification> { new ReceivedNotification { userData = userData } });
         }
 
         void Update()

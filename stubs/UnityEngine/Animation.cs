@@ -51,8 +51,6 @@ namespace UnityEngine
         public bool GetBool(string name) => Get<bool>(name);
         public void SetInteger(string name, int value) => m_Parameters[name] = value;
         public int GetInteger(string name) => Get<int>(name);
-        public void SetFloat(string name, float value) => m_Parameters[name] = value;
-        public float GetFloat(string name) => Get<float>(name);
         public void SetTrigger(string name) => m_Parameters[name] = true;
     }
 

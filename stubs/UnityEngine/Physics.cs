@@ -76,29 +76,12 @@ namespace UnityEngine
         }
     }
 
-    public struct Ray
-    {
-        public Vector3 origin;
-        public Vector3 direction;
-
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
-    }
-
     public struct RaycastHit
     {
         public Vector3 point;
         public Vector3 normal;
         public float distance;
         public Collider collider;
-
-        public Transform transform
-        {
-            get { return collider.transform; }
-        }
     }
 
     [Flags]
@@ -343,11 +326,6 @@ namespace UnityEngine
             RaycastHit[] hits = RaycastAll(origin, direction, maxDistance);
             hitInfo = hits.FirstOrDefault();
             return hits.Length > 0;
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance);
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
