@@ -450,8 +450,9 @@ public static class Scenes
     /// </summary>
     static Transform Choice(UI_Controller ui, Transform parent, string name, int active, params string[] choices)
     {
-        Transform button = Ui<Button>(parent, name).transform;
-        button.GetComponent<Button>().onClick.AddListener(() => ui.NextTypeofButton(button));
+        Button tap = Ui<Button>(parent, name);
+        Transform button = tap.transform;
+        tap.onClick.AddListener(() => ui.NextTypeofButton(button));
         for (int i = 0; i < choices.Length; i++)
         {
             Label(button, choices[i], name.Substring(4) + ": " + choices[i], i == active);
