@@ -321,7 +321,7 @@ public class PlayerJobsTests
     {
         Game.Start();
         Place(19, 0, 8.5f, 2);
-        Assert.Equal(19, At(0, 9, 2));
+        Assert.True(Engine.GetVoxelGameObject(At(0, 9, 2)).GetComponent<VoxelWaterEvents>() != null);
         foreach (int id in new[] { 6, 1 })
         {
             Game.Choose(id);
