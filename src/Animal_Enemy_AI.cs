@@ -66,6 +66,12 @@ public class Animal_Enemy_AI : Character_AI
                     bAttack = true;
                     m_Animator.SetBool("Attack", true);
                 }
+
+                // Gravity and the grounded check still run while attacking, so a creature that
+                // spawned in the air lands and is shown.
+                m_CharacterController.Move((bSwim ? Physics.gravity / 10 : Physics.gravity) * Time.deltaTime);
+                if (!bMeshEnabled && m_CharacterController.isGrounded)
+                    ShowMesh(true);
             }
 
             return;

@@ -88,9 +88,9 @@ public class Bird_AI : Character_AI
             if (m_CharacterController != null)
                 m_CharacterController.Move(currentMove);
 
-            // No movement after Move means the bird is blocked, so it turns at once and the 20 to
-            // 40 s timer restarts.
-            if (lastMovePos == transform.position)
+            // No movement after a Move that had somewhere to go means the bird is blocked, so it
+            // turns at once and the 20 to 40 s timer restarts.
+            if (lastMovePos == transform.position && currentMove != Vector3.zero)
                 ChangeDirection();
 
             lastMovePos = transform.position;

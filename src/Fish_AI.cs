@@ -62,9 +62,8 @@ public class Fish_AI : Character_AI
             }
         }
 
-        // Advances by the fixed step rather than the frame time, so wiggle speed depends on frame
-        // rate.
-        animTime += Time.fixedDeltaTime;
+        // Advances by the frame time, so the wiggle keeps its speed at any frame rate.
+        animTime += Time.deltaTime;
 
         // Wraps back to the first key after the last one, looping the wiggle.
         if(animTime > swimRotationCurve[swimRotationCurve.length-1].time)

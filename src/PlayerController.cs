@@ -149,7 +149,10 @@ public class PlayerController : MonoBehaviour
     private void Start()
     {
         maxHealth = m_Health;
-        SetCameraMode(cameraMode);
+        // The inspector's mode is set up from no mode, so the same-mode guard lets it through.
+        CameraMode startMode = cameraMode;
+        cameraMode = CameraMode.None;
+        SetCameraMode(startMode);
 
         // The first random idle can start only after twice the base wait, so 20 s with the default
         // randomIdleTime of 10.

@@ -179,6 +179,14 @@ public class PlayerJobsTests
         Game.Run("mouse 10 0");
         Assert.Equal(97.5, P.transform.eulerAngles.y, 1);
         Assert.Equal(60, P.thirdPerson.camera.transform.localEulerAngles.y, 1);
+
+        // A player whose inspector already holds first person is set up by its Start all the same.
+        Game.Run("quit");
+        Host.Start(Game.Data);
+        Game.Until(() => P != null, 100);
+        P.cameraMode = PlayerController.CameraMode.FirstPerson;
+        Game.Until(() => P.bLoaded, 1000);
+        Assert.False(P.thirdPerson.camera.activeSelf || P.thirdPerson.character.activeSelf);
         Assert.Empty(Host.Errors);
     }
 

@@ -148,7 +148,8 @@ public class WorldJobsTests
         Animator animator = enemy.GetComponent<Animator>();
         Game.Run("frames 50");
         Assert.True(animator.GetBool("Attack"));
-        Assert.Equal(V(2, 9, 0), enemy.transform.position);
+        Assert.Equal(V(2, 8.95f, 0), enemy.transform.position); // landed, and stopped
+        Assert.True(enemy.transform.GetChild(0).gameObject.activeSelf); // shown once grounded, also while attacking
         Game.Player.transform.position = V(0, 9.4f, 50); // out of its reach, 40
         Game.Run("frames 50");
         Assert.False(animator.GetBool("Attack"));
@@ -161,11 +162,14 @@ public class WorldJobsTests
         }
         Assert.True(enemy == null);
         Assert.NotNull(GameObject.Find("Coin(Clone)"));
+        Game.Run("mouse 24 0"); // the player turns to +x, so the bird starts turned 240 to 310
         Place(17, V(0, 8.5f, 2));
+        Game.Run("mouse -24 0");
         Game.Look(V(-1, 8.5f, 0));
         Game.Press("RemoveBlock");
         Place(18, V(-1, 7.5f, 0));
         Transform bird = Object.FindObjectOfType<Bird_AI>().transform, fish = Object.FindObjectOfType<Fish_AI>().transform;
+        Assert.InRange(bird.localEulerAngles.y, 240, 310); // and keeps that heading
         Assert.True(Game.Until(() => fish.position.y > Engine.SeaLevel, 1000));
         Assert.True(bird.position.y > 12);
         Assert.Empty(Host.Errors);
@@ -183,12 +187,14 @@ public class WorldJobsTests
         Assert.True(Physics.Raycast(V(5, 20, 5), Vector3.down, out hit, 30));
         Assert.Equal(home, hit.collider.GetComponent<Chunk>());
         Assert.Equal(8.5f, hit.point.y, 3);
+        Assert.NotEqual(0, home.GetComponent<MeshCollider>().sharedMesh.vertexCount);
         Assert.True(home.GetComponent<MeshRenderer>().enabled);
         Assert.False(Engine.GetChunk(new Index(4, 0, 4)).GetComponent<MeshRenderer>().enabled);
         Place(5, V(2, 8.5f, 0));
         Assert.True(Physics.Raycast(V(2, 20, 0), Vector3.down, out hit, 30));
         Assert.True(hit.collider.isTrigger);
         Assert.Equal(home.transform, hit.collider.GetComponent<ChunkExtension>().m_Parent);
+        Assert.NotEqual(0, ((MeshCollider)hit.collider).sharedMesh.vertexCount);
         Host.SetKey(KeyCode.W, true);
         Game.Until(() => Game.Player.transform.position.z > 16, 400);
         Host.SetKey(KeyCode.W, false);

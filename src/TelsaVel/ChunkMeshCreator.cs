@@ -149,7 +149,6 @@ namespace TelsaVel
                 GetComponent<MeshCollider>().sharedMesh = null;
                 GetComponent<MeshCollider>().sharedMesh = tmpMesh;
 
-                tmpMesh.Clear();
                 tmpMesh = null;
 
                 // Pass-through faces get their own object from chunk.ChunkCollider, tracked in
@@ -166,7 +165,6 @@ namespace TelsaVel
                     noCollideCollider.GetComponent<ChunkExtension>().m_Parent = transform;
                     m_Childs.Add(noCollideCollider.gameObject);
                     noCollideCollider.GetComponent<MeshCollider>().sharedMesh = otherMesh;
-                    otherMesh.Clear();
                     otherMesh = null;
                 }
                 else

@@ -29,8 +29,8 @@ namespace TelsaVel
         /// <summary>
         /// This variant also sets a start rotation by snapping the player's forward vector to its
         /// dominant axis, as in GetDiraction. The codes are 0 for forward, 1 for back, 2 for left
-        /// and 3 for right; -1 is used when the vertical axis dominates. The rotation calls
-        /// dereference characterAI without the null check used above.
+        /// and 3 for right; -1 is used when the vertical axis dominates. A prefab without
+        /// Character_AI spawns unturned.
         /// </summary>
         public void SpawnCharacter(Vector3 pos, ushort id, VoxelInfo voxelInfo)
         {
@@ -45,6 +45,10 @@ namespace TelsaVel
                 if (characterAI != null)
                 {
                     characterAI.voxelID = id;
+                }
+                else
+                {
+                    return;
                 }
 
                 Index adjForward = new Index(voxelInfo.index.x, voxelInfo.index.y, voxelInfo.index.z);
