@@ -189,13 +189,13 @@ public class Animal_Enemy_AI : Character_AI
         if (dir < 0)
             return;
         else if (dir == 0)
-            transform.localEulerAngles = Vector3.up * (float)Random.Range(-45, 45);
+            transform.localEulerAngles = Vector3.up * Random.Range(-45, 45);
         else if (dir == 1)
-            transform.localEulerAngles = Vector3.up * (float)Random.Range(135, 225);
+            transform.localEulerAngles = Vector3.up * Random.Range(135, 225);
         else if (dir == 2)
-            transform.localEulerAngles = Vector3.up * (float)Random.Range(225, 315);
+            transform.localEulerAngles = Vector3.up * Random.Range(225, 315);
         else if (dir == 3)
-            transform.localEulerAngles = Vector3.up * (float)Random.Range(45, 135);
+            transform.localEulerAngles = Vector3.up * Random.Range(45, 135);
 
         currentDir = dir;
 

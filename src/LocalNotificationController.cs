@@ -10,14 +10,11 @@ public class LocalNotificationController : MonoBehaviour {
     /// </summary>
     public static  void SendRepeatingNotification(ELocalNotification Zone, double delay,double timeOut, string title, string message, Dictionary<string, string> userData)
     {
-        int delayint = (int)delay;
-        int timeOutint = (int)timeOut;
-        Manager.Instance.ScheduleNotificationRepeating(delayint, timeOutint, title, message, (int)Zone, userData, null, -1, null);
+        Manager.Instance.ScheduleNotificationRepeating((int)delay, (int)timeOut, title, message, (int)Zone, userData, null, -1, null);
     }
     public static void SendNotification(ELocalNotification Zone, double delay, string title, string message, Dictionary<string, string> userData)
     {
-        int delayint = (int)delay;
-        Manager.Instance.ScheduleNotification(delayint, title, message, (int)Zone, userData, null, -1, null);
+        Manager.Instance.ScheduleNotification((int)delay, title, message, (int)Zone, userData, null, -1, null);
     }
     public static void CancelAll()
     {

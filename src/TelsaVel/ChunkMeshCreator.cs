@@ -161,7 +161,7 @@ namespace TelsaVel
                     otherMesh.triangles = m_Data.NoCollideFaces.ToArray();
                     otherMesh.RecalculateNormals();
 
-                    noCollideCollider = (GameObject)Instantiate(chunk.ChunkCollider, transform.position, transform.rotation);
+                    noCollideCollider = Instantiate(chunk.ChunkCollider, transform.position, transform.rotation);
                     noCollideCollider.GetComponent<ChunkExtension>().m_Parent = transform;
                     m_Childs.Add(noCollideCollider.gameObject);
                     noCollideCollider.GetComponent<MeshCollider>().sharedMesh = otherMesh;

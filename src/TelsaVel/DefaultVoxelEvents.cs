@@ -78,7 +78,7 @@ namespace TelsaVel
             }
             else if (buttonType == ButtonTypes.delete && voxelPosition.y >= Engine.lowLimit)
             {
-                GameObject deleteParticle = (GameObject)Instantiate(Global.playerController.ps_DeleteBlock, voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index), Global.playerController.ps_DeleteBlock.transform.rotation);
+                GameObject deleteParticle = Instantiate(Global.playerController.ps_DeleteBlock, voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index), Global.playerController.ps_DeleteBlock.transform.rotation);
 
                 // A particleBlockId of 0 removes the particle system from the spawned effect;
                 // otherwise the particles use that block's mesh.
@@ -118,7 +118,7 @@ namespace TelsaVel
                 Vector3 spawnPosition = voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index) + SpawnableItem.transform.localPosition;
 
                 AdditionalInformation addInfo = new AdditionalInformation();
-                addInfo.spawnedObj = (GameObject)MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
+                addInfo.spawnedObj = MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
                 addInfo.spawnedObj.transform.localEulerAngles += Engine.GetRotatioAngle((MeshRotation)voxelInfo.GetVoxel().dir);
                 addInfo.spawnedObj.transform.parent = null;
                 addInfo.index = voxelInfo.index;
@@ -143,7 +143,7 @@ namespace TelsaVel
                 Vector3 spawnPosition = chunk.VoxelIndexToPosition(voxelIndex) + SpawnableItem.transform.localPosition;
 
                 AdditionalInformation addInfo = new AdditionalInformation();
-                addInfo.spawnedObj = (GameObject)MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
+                addInfo.spawnedObj = MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
                 addInfo.spawnedObj.transform.localEulerAngles += Engine.GetRotatioAngle((MeshRotation)dir);
                 addInfo.spawnedObj.transform.parent = null;
                 addInfo.index = voxelIndex;
@@ -163,7 +163,7 @@ namespace TelsaVel
                     Vector3 spawnPosition = voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index) + SpawnableItem.transform.localPosition;
 
                     AdditionalInformation addInfo = new AdditionalInformation();
-                    addInfo.spawnedObj = (GameObject)MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
+                    addInfo.spawnedObj = MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
                     addInfo.spawnedObj.transform.localEulerAngles += Engine.GetRotatioAngle((MeshRotation)voxelInfo.GetVoxel().dir);
                     addInfo.spawnedObj.transform.parent = null;
                     addInfo.index = voxelInfo.index;
@@ -182,11 +182,11 @@ namespace TelsaVel
                 // any object spawned for this voxel is destroyed.
                 Index adjTop = new Index(voxelInfo.index.x, voxelInfo.index.y + 1, voxelInfo.index.z);
 
-                if (voxelInfo.chunk.GetVoxel(adjTop).data != (ushort)0)
+                if (voxelInfo.chunk.GetVoxel(adjTop).data != 0)
                 {
                     if (Engine.GetVoxelType(voxelInfo.chunk.GetVoxel(adjTop).data).VPlant == true)
                     {
-                        voxelInfo.chunk.SetVoxel(adjTop, (ushort)0, (ushort)0, true);
+                        voxelInfo.chunk.SetVoxel(adjTop, 0, 0, true);
                     }
                 }
 
@@ -204,11 +204,11 @@ namespace TelsaVel
 
             Index adjTop = new Index(voxelInfo.index.x, voxelInfo.index.y + 1, voxelInfo.index.z);
 
-            if (voxelInfo.chunk.GetVoxel(adjTop).data != (ushort)0)
+            if (voxelInfo.chunk.GetVoxel(adjTop).data != 0)
             {
                 if (Engine.GetVoxelType(voxelInfo.chunk.GetVoxel(adjTop).data).VPlant == true)
                 {
-                    voxelInfo.chunk.SetVoxel(adjTop, (ushort)0, (ushort)0, true);
+                    voxelInfo.chunk.SetVoxel(adjTop, 0, 0, true);
                 }
             }
 

@@ -15,7 +15,7 @@ namespace TelsaVel
             {
                 Vector3 spawnPosition = pos + SpawnableItem.transform.localPosition;
 
-                GameObject obj = (GameObject)MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
+                GameObject obj = MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
 
                 Character_AI characterAI = obj.GetComponent<Character_AI>();
 
@@ -38,7 +38,7 @@ namespace TelsaVel
             {
                 Vector3 spawnPosition = pos + SpawnableItem.transform.localPosition;
 
-                GameObject obj = (GameObject)MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
+                GameObject obj = MonoBehaviour.Instantiate(SpawnableItem, spawnPosition, SpawnableItem.transform.rotation);
 
                 Character_AI characterAI = obj.GetComponent<Character_AI>();
 

@@ -34,7 +34,7 @@ namespace TelsaVel
         {
             if (SpawnableItem != null)
             {
-                GameObject dynamite = (GameObject)Instantiate(SpawnableItem, voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index), Quaternion.Euler(DirectionToVector3(voxelInfo.GetVoxel().dir)));
+                GameObject dynamite = Instantiate(SpawnableItem, voxelInfo.chunk.VoxelIndexToPosition(voxelInfo.index), Quaternion.Euler(DirectionToVector3(voxelInfo.GetVoxel().dir)));
                 dynamite.GetComponent<Dynamite>().voxelInfo = voxelInfo;
                 if (instantly)
                 {
