@@ -560,7 +560,7 @@ namespace TelsaVel{
 		bool WaterNeedChange(Chunk chunk, Index voxelIndex){
 			CustomVoxelData voxelData = chunk.GetVoxel( voxelIndex );
 			bool bChanged;
-			int distance;
+			int i;
 			Index adjIndex;
 			CustomVoxelData adjVoxelData;
 			Voxel adjVoxel;
@@ -590,25 +590,24 @@ namespace TelsaVel{
 			  return true;
 			}
 			
-			for(distance=0; distance<6; distance++){
-				adjIndex = chunk . GetAdjacentIndex(voxelIndex, (Direction)distance);
+			for(i=0; i<6; i++){
+				adjIndex = chunk . GetAdjacentIndex(voxelIndex, (Direction)i);
 				adjVoxelData = chunk.GetVoxel( adjIndex );
 				adjVoxel = Engine.GetVoxelType(adjVoxelData.data);
 				adjVWE = adjVoxel.GetComponent< VoxelWaterEvents >();
 				
-				// Direction index 1 is treated as down and 0 as up. Water above resets the block.
-				// So does a Source beside it that is not its parent, or a neighbour flowing a
-				// different way.
-				if(distance == 1){ // check if bottom has solid block, so not drop
+				// Water above resets the block. So does a Source beside it that is not its parent,
+				// or a neighbour flowing a different way.
+				if((Direction)i == Direction.down){ // check if bottom has solid block, so not drop
 					if(adjVWE == null && adjVoxelData.data != 0 && !adjVoxel.VPlant){
 						bNotDrop = false;
 					}
 				}else if(adjVWE != null){
-					if(distance == 0){
+					if((Direction)i == Direction.up){
 						bChanged = true;
 						break;
 					}
-					if(IsParent(voxelData.dir, adjVoxelData.dir, (Direction)distance, adjVWE.m_type))
+					if(IsParent(voxelData.dir, adjVoxelData.dir, (Direction)i, adjVWE.m_type))
 						continue;
 					
 					if(adjVWE.m_type == Type.Source){
@@ -620,7 +619,7 @@ namespace TelsaVel{
 						bChanged = true;
 						break;
 					}
-				}else if(IsForward(voxelData.dir, (Direction)distance) && !adjVoxel.VPlant && adjVoxel.VTransparency != Transparency.semiTransparent){
+				}else if(IsForward(voxelData.dir, (Direction)i) && !adjVoxel.VPlant && adjVoxel.VTransparency != Transparency.semiTransparent){
 					bChanged = true;
 					break;
 				}
