@@ -87,7 +87,7 @@ public class PlayerController : MonoBehaviour
     private GameObject currentInventoryObject;
 
     /// <summary>
-    /// Value 0 plays the idle pose, 1 the add-block pose and 2 the remove-block pose, all on
+    /// None plays the idle pose, Set the add-block pose and Remove the remove-block pose, all on
     /// animator layer 1. Any other value is stored but plays nothing.
     /// </summary>
     public int CurrentBlockEvent
@@ -96,7 +96,7 @@ public class PlayerController : MonoBehaviour
         set
         {
             m_CurrentBlockEvent = value;
-            if (m_CurrentBlockEvent == 0)
+            if (m_CurrentBlockEvent == (int)CurrentBlock.None)
             {
                 if (cameraMode == CameraMode.ThirdPerson)
                 {
@@ -107,7 +107,7 @@ public class PlayerController : MonoBehaviour
                     firstPerson.animator.Play("FPS_Idle", 1);
                 }
             }
-            else if (m_CurrentBlockEvent == 1)
+            else if (m_CurrentBlockEvent == (int)CurrentBlock.Set)
             {
                 if (cameraMode == CameraMode.ThirdPerson)
                 {
@@ -118,7 +118,7 @@ public class PlayerController : MonoBehaviour
                     firstPerson.animator.Play("AddBlock", 1);
                 }
             }
-            else if (m_CurrentBlockEvent == 2)
+            else if (m_CurrentBlockEvent == (int)CurrentBlock.Remove)
             {
                 if (cameraMode == CameraMode.ThirdPerson)
                 {
@@ -216,11 +216,11 @@ public class PlayerController : MonoBehaviour
         {
             // Any block action, walking or being airborne ends a random idle. A new random idle is
             // picked only when the animator is back on idle 0.
-            if (CurrentBlockEvent != 0 || bStartMove || (!characterController.isGrounded && !bStartMove))
+            if (CurrentBlockEvent != (int)CurrentBlock.None || bStartMove || (!characterController.isGrounded && !bStartMove))
             {
                 PlayDefaultIdleAnimation();
             }
-            else if (thirdPerson.animator.GetInteger("Idle_ID") == 0 && CurrentBlockEvent == 0)
+            else if (thirdPerson.animator.GetInteger("Idle_ID") == 0 && CurrentBlockEvent == (int)CurrentBlock.None)
             {
                 PlayRandomIdleAnimations();
             }
