@@ -59,8 +59,7 @@ public class UI_Controller : MonoBehaviour
 
     private void Awake()
     {
-        // A value of -1 keeps the screen from dimming while the game runs.
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         Global.uiController = this;
 
