@@ -284,7 +284,7 @@ public class WorldJobsTests
     }
 
     [Fact]
-    public void SaveFormat_PlayerPlaceIsRoundedToATenth()
+    public void SaveFormat_PlayerPlaceIsCutToATenth()
     {
         Game.Start();
         PlayerController player = Game.Player;
